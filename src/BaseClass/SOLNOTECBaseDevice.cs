@@ -1,0 +1,8 @@
+namespace SOLNOTEC.BaseClass
+{
+	public class SOLNOTECBaseDevice
+	{
+		public string Name;
+		public string URL;
+	}
+}

@@ -1,0 +1,7 @@
+namespace SOLNOTEC.BaseClass
+{
+	// A device with a list of buttons.
+	public class SOLNOTECListButtonsDevice : SOLNOTECBaseDevice
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SOLNOTEC.SDK.Host
+{
+	public class CPLLCSDKUIXButton
+	{
+		public string text;
+		public string uiText;
+		public bool noAttributes;
+	}
+}

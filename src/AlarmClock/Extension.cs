@@ -492,8 +492,8 @@ namespace SOLNOTEC.SDK.AlarmClock
 				this.controlHour.updateUI(this.clock12);
 				this.controlHour12.updateUI(!this.clock12);
 				this.controlMinute.updateUI();
-				this.controlAM.updateUI(ID: "A.M.", label: (am == false) ? "1x0" : "1x1", visible: !this.clock12, dim: am);
-				this.controlPM.updateUI(ID: "P.M.", label: (am == true) ? "1x0" : "1x1", visible: !this.clock12, dim: (am == false));
+				this.controlAM.updateUI(ID: "A.M.", label: (am == false) ? "1x0" : "1x1", visible: this.clock12, dim: am);
+				this.controlPM.updateUI(ID: "P.M.", label: (am == true) ? "1x0" : "1x1", visible: this.clock12, dim: (am == false));
 				this.controlTurnOn.updateUI(ID: "Turn On", label: (this.alarmState == true) ? "1x0" : "1x1", visible: true, dim: (this.alarmState != true));
 				this.controlTurnOff.updateUI(ID: "Turn Off", label: (this.alarmState != true) ? "1x0" : "1x1", visible: true, dim: (this.alarmState == true));
 			}

@@ -12,16 +12,10 @@ namespace SOLNOTEC.BaseClass
 		public event Action<string, IDictionary<string, DriverEntityValue>> onExecuted;
 
 		public readonly string Name;
-		// The text it is offered to sequences under (none for the page and the tile only), and its one
-		// parameter, if any.
-		public readonly string Text;
-		public readonly string Parameter;
 
-		private SOLNOTECAction(string name, string text, string parameter)
+		private SOLNOTECAction(string name)
 		{
 			this.Name = name;
-			this.Text = text;
-			this.Parameter = parameter;
 		}
 
 		// The host runs the action.
@@ -32,12 +26,13 @@ namespace SOLNOTEC.BaseClass
 
 		// ==== FACTORIES ====
 
-		// An action already registered under the name is returned as it is.
-		private static SOLNOTECAction add(CPLLCSDKExtension owner, string name, string text, string parameter)
+		// An action already registered under the name is returned as it is. The host runs every action
+		// alike, by name, so the text, caption, range and format of a definition are not kept.
+		private static SOLNOTECAction add(CPLLCSDKExtension owner, string name)
 		{
 			if (!owner.Actions.TryGetValue(name, out SOLNOTECAction action))
 			{
-				action = new SOLNOTECAction(name: name, text: text, parameter: parameter);
+				action = new SOLNOTECAction(name: name);
 				owner.Actions[name] = action;
 			}
 			return action;
@@ -45,17 +40,17 @@ namespace SOLNOTEC.BaseClass
 
 		public static SOLNOTECAction UI(CPLLCSDKExtension owner, string name)
 		{
-			return SOLNOTECAction.add(owner: owner, name: name, text: null, parameter: null);
+			return SOLNOTECAction.add(owner: owner, name: name);
 		}
 
 		public static SOLNOTECAction SQ(CPLLCSDKExtension owner, string name, string text)
 		{
-			return SOLNOTECAction.add(owner: owner, name: name, text: text, parameter: null);
+			return SOLNOTECAction.add(owner: owner, name: name);
 		}
 
 		public static SOLNOTECAction get<T>(CPLLCSDKExtension owner, string name, string text, string caption, string condition, (T min, T max, T step) range, string format)
 		{
-			return SOLNOTECAction.add(owner: owner, name: name, text: text, parameter: condition);
+			return SOLNOTECAction.add(owner: owner, name: name);
 		}
 
 		public static void Remove(CPLLCSDKExtension owner, string name)

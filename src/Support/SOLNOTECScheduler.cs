@@ -69,11 +69,11 @@ namespace SOLNOTEC.Support
 		private void tick(object state)
 		{
 			DateTime now = DateTime.Now;
-			var due = new List<SOLNOTECScheduleEvent>();
+			List<SOLNOTECScheduleEvent> due;
 			TimeSpan change;
 			lock (this.events)
 			{
-				due.AddRange(this.events.FindAll(ev => ev.time <= now));
+				due = this.events.FindAll(ev => ev.time <= now);
 				this.events.RemoveAll(ev => ev.time <= now);
 				change = (now - this.lastTick) - this.elapsed.Elapsed;
 				this.lastTick = now;

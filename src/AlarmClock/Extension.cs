@@ -47,7 +47,7 @@ namespace SOLNOTEC.SDK.AlarmClock
 			resources: resources, 
 			device: Extension.createDeviceInfo(),
 			settings: Extension.createDeviceSettings(),
-			prefix1: "SOLNOTEC.SDK.AlarmClock"
+			prefix: "SOLNOTEC.SDK.AlarmClock"
 		)
 		{
 			try

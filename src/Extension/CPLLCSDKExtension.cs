@@ -47,9 +47,9 @@ namespace SOLNOTEC.SDK.Extension
 
 		// ==== CONSTRUCTOR ====
 
-		protected CPLLCSDKExtension(DriverControllerCreationArgs args, DriverImplementationResources resources, SOLNOTECBaseDevice device, CPLLCSDKDeviceSettings settings, string prefix1)
+		protected CPLLCSDKExtension(DriverControllerCreationArgs args, DriverImplementationResources resources, SOLNOTECBaseDevice device, CPLLCSDKDeviceSettings settings, string prefix)
 		{
-			this.prefix = prefix1;
+			this.prefix = prefix;
 			this.Device = device;
 			this.Settings = settings;
 			this.onConsole = this.toConsole;

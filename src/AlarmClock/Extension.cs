@@ -273,17 +273,17 @@ namespace SOLNOTEC.SDK.AlarmClock
 			this.onConsole?.Invoke($"{prefix}.toggleUI() - alarmState [{this.alarmState}]");
 			if (this.alarmState == true)
 			{
-				this.turnoff();
+				this.turnOff();
 			}
 			else
 			{
-				this.turnON();
+				this.turnOn();
 			}
 		}
 		
-		private void turnON()
+		private void turnOn()
 		{
-			this.onConsole?.Invoke($"{prefix}.turnON() - alarmState [{this.alarmState}], isLicensed [{isLicensed}], isEnabled [{isEnabled}]");
+			this.onConsole?.Invoke($"{prefix}.turnOn() - alarmState [{this.alarmState}], isLicensed [{isLicensed}], isEnabled [{isEnabled}]");
 			lock (this.alarmLock)
 			{
 				// Turning on again while already on is ignored, which keeps Turn On from firing
@@ -299,18 +299,18 @@ namespace SOLNOTEC.SDK.AlarmClock
 			this.updateUIDefinition();
 		}
 		 
-		private void turnoff()
+		private void turnOff()
 		{
-			this.onConsole?.Invoke($"{prefix}.turnoff() - alarmState [{this.alarmState}]");
+			this.onConsole?.Invoke($"{prefix}.turnOff() - alarmState [{this.alarmState}]");
 			// User and action requests to turn off are ignored while not licensed or not enabled;
 			// internal paths call the overload with fire directly.
 			if (!this.isFunctional()) { return; }
-			this.turnoff(fire: true);
+			this.turnOff(fire: true);
 		}
 		
-		private void turnoff(bool fire)
+		private void turnOff(bool fire)
 		{
-			this.onConsole?.Invoke($"{prefix}.turnoff({fire}) - alarmState [{this.alarmState}]");
+			this.onConsole?.Invoke($"{prefix}.turnOff({fire}) - alarmState [{this.alarmState}]");
 			lock(this.alarmLock)
 			{
 				// The schedule is cleared even when the state is already off, so no stale entry
@@ -341,7 +341,7 @@ namespace SOLNOTEC.SDK.AlarmClock
 			}
 			// The alarm is one-shot: after the click it switches itself off, and fire false keeps
 			// the Turn Off event from being raised by the ring itself.
-			this.turnoff(fire: false);
+			this.turnOff(fire: false);
 		}
 		
 		private void scheduleAlarm()
@@ -474,15 +474,15 @@ namespace SOLNOTEC.SDK.AlarmClock
 			// display the buttons are dimmed and labeled from it, e.g. alarmHour 15 gives am true,
 			// so P.M. is shown as active.
 			bool am = (this.alarmHour >= 12);
-			string icon_caption = (this.alarmState == true) ? "Alarm set for " + this.timeCaption : "Alarm Disabled";
+			string iconCaption = (this.alarmState == true) ? "Alarm set for " + this.timeCaption : "Alarm Disabled";
 			// Batching publishes all property changes below together.
 			using (this.PropertyChangeTracker.StartBatchedUpdate(false))
 			{
 				((SOLNOTECProperty<string>)Properties[Extension.UI_ICON]).Value = (this.alarmState == true) ? "Speaker" : Settings.iconClose;
 				((SOLNOTECProperty<string>)Properties[UI.STATUS]).Value = string.Empty;
 				((SOLNOTECProperty<string>)Properties[UI.UI_STATUS]).Value = Settings.uiTitle;
-				((SOLNOTECProperty<string>)Properties[Extension.UI_CAPTION]).Value = icon_caption;
-				((SOLNOTECProperty<string>)Properties[UI.LABEL]).Value = icon_caption;
+				((SOLNOTECProperty<string>)Properties[Extension.UI_CAPTION]).Value = iconCaption;
+				((SOLNOTECProperty<string>)Properties[UI.LABEL]).Value = iconCaption;
 				((SOLNOTECProperty<bool>)Properties[UI.HAS_CONTROLS]).Value = true;
 				this.controlHour.setValue(this.alarmHour);
 				// Maps the 0..23 hour into the 1..12 slider range; 0 and 12 both show 12, and 13
@@ -506,7 +506,7 @@ namespace SOLNOTEC.SDK.AlarmClock
 			// and updateUIDefinition still runs with the enabled flag set.
 			if ((value == false) && (this.alarmState == true))
 			{
-				this.turnoff(fire: true);
+				this.turnOff(fire: true);
 			}
 			this.isEnabled = value;
 			using (this.PropertyChangeTracker.StartBatchedUpdate(false))
@@ -627,9 +627,9 @@ namespace SOLNOTEC.SDK.AlarmClock
 			this.setAlarmHour(value: (slot % 12) + ((this.alarmHour >= 12) ? 12 : 0));
 		}
 
-		private void controlMinute_onValueChanged(long slot)
+		private void controlMinute_onValueChanged(long value)
 		{
-			this.setAlarmMinute(value: slot);
+			this.setAlarmMinute(value: value);
 		}
 		
 		private void controlAM_onButtonPressed()
@@ -648,12 +648,12 @@ namespace SOLNOTEC.SDK.AlarmClock
 
 		private void controlTurnOn_onButtonPressed()
 		{
-			this.turnON();
+			this.turnOn();
 		}
 		
 		private void controlTurnOff_onButtonPressed()
 		{
-			this.turnoff();
+			this.turnOff();
 		}
 		
 		// ==== ACTION EVENTS ====
@@ -665,12 +665,12 @@ namespace SOLNOTEC.SDK.AlarmClock
 		
 		private void actionInit_Execute(string action, IDictionary<string, DriverEntityValue> usrParams)
 		{
-			this.turnON();
+			this.turnOn();
 		}
 		
 		private void actionRefresh_Execute(string action, IDictionary<string, DriverEntityValue> usrParams)
 		{
-			this.turnoff();
+			this.turnOff();
 		}
 		
 		private void actionHour_Execute(string action, IDictionary<string, DriverEntityValue> usrParams)

@@ -34,7 +34,7 @@ namespace SOLNOTEC.SDK.Device
 			return this._device;
 		}
 
-		protected CPLLCSDKDeviceSettings UIElement()
+		protected CPLLCSDKDeviceSettings settings()
 		{
 			return this._owner.Settings;
 		}

@@ -25,7 +25,7 @@ namespace SOLNOTEC.SDK.Device
 			onConsole?.Invoke($"[{owner().Name}] NewKeypad, File = {item}, Count = {number}");
 			// Always builds the interlock variant, which Current and setMode rely on; the fixed
 			// 100 is passed through as given.
-			return new CPLLCSDKExtensionUIListInterlock(device(), this.UIElement().coverType, 100, item, number);
+			return new CPLLCSDKExtensionUIListInterlock(device(), this.settings().coverType, 100, item, number);
 		}
 
 		public string Current
@@ -47,4 +47,4 @@ namespace SOLNOTEC.SDK.Device
 			(_list as CPLLCSDKExtensionUIListInterlock)?.setMode(mode);
 		}
 	}
-};
+}

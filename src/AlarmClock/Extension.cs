@@ -195,10 +195,10 @@ namespace SOLNOTEC.SDK.AlarmClock
 			this.onConsole?.Invoke($"{prefix}: EstablishDefinition");
 			this.beginExtension(attributes: true, serialize: true);
 			this.controlScreen.establishAttributes();
-			this.nd.addBoolean(key: NV.IS_12_HOUR, name: "Use 12 Hour Clock", description: "Yes = 12-Hour Clock; No = 24-Hour Clock", defValue: false, rebootReq: false, readOnly: false);
-			this.nd.addSaved(key: NV.ALARM_HOUR, value: this.alarmHour);
-			this.nd.addSaved(key: NV.ALARM_MINUTE, value: this.alarmMinute);
-			this.nd.addSaved(key: NV.ALARM_STATE, value: false);
+			this.nvData.addBoolean(key: NV.IS_12_HOUR, name: "Use 12 Hour Clock", description: "Yes = 12-Hour Clock; No = 24-Hour Clock", defValue: false, rebootReq: false, readOnly: false);
+			this.nvData.addSaved(key: NV.ALARM_HOUR, value: this.alarmHour);
+			this.nvData.addSaved(key: NV.ALARM_MINUTE, value: this.alarmMinute);
+			this.nvData.addSaved(key: NV.ALARM_STATE, value: false);
 			this.controlEnabler.establishAttributes();
 			this.endExtension(applyConfigurationItems: ApplyConfigurationItems);
 		}
@@ -290,7 +290,7 @@ namespace SOLNOTEC.SDK.AlarmClock
 				// twice.
 				if ((this.alarmState == true) || (!this.isFunctional())) { return; }
 				this.alarmState = true;
-				this.nd.storeSaved(key: NV.ALARM_STATE, value: this.alarmState);
+				this.nvData.storeSaved(key: NV.ALARM_STATE, value: this.alarmState);
 				this.scheduleAlarm();
 			}
 			// The event and the UI refresh run outside the lock, so handlers reacting to the event
@@ -318,7 +318,7 @@ namespace SOLNOTEC.SDK.AlarmClock
 				this.scheduler.scheduleClear();
 				if (this.alarmState != true) { return; }
 				this.alarmState = false;
-				this.nd.storeSaved(key: NV.ALARM_STATE, value: this.alarmState);
+				this.nvData.storeSaved(key: NV.ALARM_STATE, value: this.alarmState);
 			}
 			if (fire)
 			{
@@ -384,7 +384,7 @@ namespace SOLNOTEC.SDK.AlarmClock
 			// functional.
 			if ((!this.isFunctional()) || ((value < 00) || (value > 23))) { return; }
 			this.alarmHour = value;
-			this.nd.storeSaved(key: NV.ALARM_HOUR, value: this.alarmHour);
+			this.nvData.storeSaved(key: NV.ALARM_HOUR, value: this.alarmHour);
 			this.onClockChanged();
 		}
 		
@@ -394,7 +394,7 @@ namespace SOLNOTEC.SDK.AlarmClock
 			// Out-of-range minutes are dropped the same way.
 			if ((!this.isFunctional()) || ((value < 00) || (value > 59))) { return; }
 			this.alarmMinute = value;
-			this.nd.storeSaved(key: NV.ALARM_MINUTE, value: this.alarmMinute);
+			this.nvData.storeSaved(key: NV.ALARM_MINUTE, value: this.alarmMinute);
 			this.onClockChanged();
 		}
 		
@@ -406,13 +406,13 @@ namespace SOLNOTEC.SDK.AlarmClock
 				// The license bundle step is returned early and never reaches the base handler.
 				if (stepId == "LicenseBundle") { return null; }
 				base.ApplyConfigurationItems(action, stepId, values);
-				// The load, action and event setup below runs only when eDict is empty after the
-				// base handler.
-				if (this.eDict.Count == 0)
+				// The load, action and event setup below runs only when configurationErrors is empty
+				// after the base handler.
+				if (this.configurationErrors.Count == 0)
 				{
 					this.controlScreen.retrieveAttributes();
 					this.controlEnabler.retrieveAttributes();
-					this.clock12 = nd.getBool(NV.IS_12_HOUR);
+					this.clock12 = nvData.getBool(NV.IS_12_HOUR);
 					this.loadValues();
 					this.onEstablishActions();
 					this.onEstablishEvents();
@@ -435,11 +435,11 @@ namespace SOLNOTEC.SDK.AlarmClock
 			{
 				// Saved values are clamped, so a stored 25 loads as 23 and a negative minute loads
 				// as 0.
-				this.alarmHour = Math.Max(0, Math.Min(23, this.nd.getSaved<long>(key: NV.ALARM_HOUR, defValue: this.alarmHour)));
-				this.alarmMinute = Math.Max(0, Math.Min(59, this.nd.getSaved<long>(key: NV.ALARM_MINUTE, defValue: this.alarmMinute)));
+				this.alarmHour = Math.Max(0, Math.Min(23, this.nvData.getSaved<long>(key: NV.ALARM_HOUR, defValue: this.alarmHour)));
+				this.alarmMinute = Math.Max(0, Math.Min(59, this.nvData.getSaved<long>(key: NV.ALARM_MINUTE, defValue: this.alarmMinute)));
 				// A saved on state reschedules from the current time, so an alarm time already
 				// passed at restart moves to the next day.
-				this.alarmState = this.nd.getSaved<bool>(key: NV.ALARM_STATE, defValue: false);
+				this.alarmState = this.nvData.getSaved<bool>(key: NV.ALARM_STATE, defValue: false);
 				this.onConsole?.Invoke($"{prefix}.loadValues() - alarmHour [{this.alarmHour}], alarmMinutes [{this.alarmMinute}], alarmState [{this.alarmState}]");
 				if (this.alarmState == true)
 				{

@@ -25,12 +25,12 @@ namespace SOLNOTEC.SDK.Extension
 
 		public readonly string prefix;
 		public readonly SOLNOTECBaseDevice Device;
-		public readonly SOLNOTECNVData nd;
+		public readonly SOLNOTECNVData nvData;
 		public readonly Dictionary<string, object> Properties = new Dictionary<string, object>();
 		public readonly Dictionary<string, SOLNOTECEvent> Events = new Dictionary<string, SOLNOTECEvent>();
 		public readonly Dictionary<string, SOLNOTECAction> Actions = new Dictionary<string, SOLNOTECAction>();
 		// The errors of the configuration step being applied, by item key.
-		public readonly Dictionary<string, string> eDict = new Dictionary<string, string>();
+		public readonly Dictionary<string, string> configurationErrors = new Dictionary<string, string>();
 
 		// ==== FIELDS ====
 
@@ -43,7 +43,7 @@ namespace SOLNOTEC.SDK.Extension
 		public Action<string> onConsole { get; set; }
 		public bool isLicensed { get; internal set; }
 		public string Name { get { return this.Device.Name; } }
-		public bool isTesting { get { return this.nd.getBool(key: DEBUG); } }
+		public bool isTesting { get { return this.nvData.getBool(key: DEBUG); } }
 
 		// ==== CONSTRUCTOR ====
 
@@ -53,7 +53,7 @@ namespace SOLNOTEC.SDK.Extension
 			this.Device = device;
 			this.Settings = settings;
 			this.onConsole = this.toConsole;
-			this.nd = new SOLNOTECNVData(store: resources.DataStore);
+			this.nvData = new SOLNOTECNVData(store: resources.DataStore);
 			// The licence server is asked once; nothing but a test sets isLicensed after it.
 			this.isLicensed = LicenseServer.isLicensed(licenseKey: settings.licenseKey);
 			this.onConsole?.Invoke($"{this.prefix}: isLicensed [{this.isLicensed}]");
@@ -85,7 +85,7 @@ namespace SOLNOTEC.SDK.Extension
 			this.initializing = true;
 			if (attributes)
 			{
-				this.nd.addBoolean(key: DEBUG, name: "Debug", description: "Yes = write the driver's log", defValue: false, rebootReq: false, readOnly: false);
+				this.nvData.addBoolean(key: DEBUG, name: "Debug", description: "Yes = write the driver's log", defValue: false, rebootReq: false, readOnly: false);
 			}
 		}
 
@@ -111,21 +111,21 @@ namespace SOLNOTEC.SDK.Extension
 
 		// ==== CONFIGURATION ====
 
-		// Stores the step's values; a value for no item, or of the wrong type, goes into eDict and then
-		// none of the step is stored.
+		// Stores the step's values; a value for no item, or of the wrong type, goes into
+		// configurationErrors and then none of the step is stored.
 		protected virtual ConfigurationItemErrors ApplyConfigurationItems(DataDrivenConfigurationController.ApplyConfigurationAction action, string stepId, IDictionary<string, DriverEntityValue?> values)
 		{
-			this.eDict.Clear();
+			this.configurationErrors.Clear();
 			foreach (var item in values)
 			{
-				string error = this.nd.checkItem(key: item.Key, value: item.Value);
-				if (error != null) { this.eDict[item.Key] = error; }
+				string error = this.nvData.checkItem(key: item.Key, value: item.Value);
+				if (error != null) { this.configurationErrors[item.Key] = error; }
 			}
-			if (this.eDict.Count > 0) { return this.handleApplyConfigurationItemsReturn(); }
+			if (this.configurationErrors.Count > 0) { return this.handleApplyConfigurationItemsReturn(); }
 			bool debugging = this.isTesting;
 			foreach (var item in values)
 			{
-				this.nd.setItem(key: item.Key, value: item.Value);
+				this.nvData.setItem(key: item.Key, value: item.Value);
 			}
 			if (this.isTesting != debugging)
 			{
@@ -136,7 +136,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		protected ConfigurationItemErrors handleApplyConfigurationItemsReturn()
 		{
-			return (this.eDict.Count == 0) ? null : new ConfigurationItemErrors(errors: this.eDict);
+			return (this.configurationErrors.Count == 0) ? null : new ConfigurationItemErrors(errors: this.configurationErrors);
 		}
 
 		// Ends initialising: the page is disabled when not licensed, then the driver initializes.

@@ -28,12 +28,12 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void establishAttributes()
 		{
-			this.owner.nd.addBoolean(key: this.caption, name: this.caption, description: "Yes = the device works; No = it is offline", defValue: true, rebootReq: false, readOnly: false);
+			this.owner.nvData.addBoolean(key: this.caption, name: this.caption, description: "Yes = the device works; No = it is offline", defValue: true, rebootReq: false, readOnly: false);
 		}
 
 		public void retrieveAttributes()
 		{
-			this.prState.Value = this.owner.nd.getBool(key: this.caption);
+			this.prState.Value = this.owner.nvData.getBool(key: this.caption);
 		}
 
 		public void establishProperties()

@@ -18,14 +18,14 @@ namespace SOLNOTEC.SDK.Extension
 		public void establishAttributes()
 		{
 			if (!this.settings.promptScreen) { return; }
-			this.owner.nd.addBoolean(key: HOME, name: "Home Button", description: "Yes = a Home button in the page header", defValue: this.settings.defHome, rebootReq: false, readOnly: false);
-			this.owner.nd.addBoolean(key: ROOM, name: "Room Button", description: "Yes = a Room button in the page header", defValue: this.settings.defRoom, rebootReq: false, readOnly: false);
+			this.owner.nvData.addBoolean(key: HOME, name: "Home Button", description: "Yes = a Home button in the page header", defValue: this.settings.defHome, rebootReq: false, readOnly: false);
+			this.owner.nvData.addBoolean(key: ROOM, name: "Room Button", description: "Yes = a Room button in the page header", defValue: this.settings.defRoom, rebootReq: false, readOnly: false);
 		}
 
 		public void retrieveAttributes()
 		{
-			this.settings.hasHome = this.owner.nd.getBool(key: HOME);
-			this.settings.hasRoom = this.owner.nd.getBool(key: ROOM);
+			this.settings.hasHome = this.owner.nvData.getBool(key: HOME);
+			this.settings.hasRoom = this.owner.nvData.getBool(key: ROOM);
 			this.onConsole?.Invoke($"Screen: Home [{this.settings.hasHome}], Room [{this.settings.hasRoom}]");
 		}
 	}

@@ -56,12 +56,6 @@ namespace SOLNOTEC.SDK.Extension
 			}
 		}
 
-		public override void Dispose()
-		{
-			SOLNOTECAction.Remove(owner: this.owner, name: ENABLE);
-			SOLNOTECAction.Remove(owner: this.owner, name: DISABLE);
-		}
-
 		private void setState(bool value)
 		{
 			this.onConsole?.Invoke($"{this.caption}: {value}");
